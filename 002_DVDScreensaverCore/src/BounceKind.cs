@@ -6,6 +6,6 @@ namespace DVD_Screensaver.Core;
 public enum BounceKind
 {
     None,
-    Edge,
+    Wall,
     Corner,
 }

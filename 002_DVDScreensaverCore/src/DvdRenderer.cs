@@ -18,7 +18,7 @@ public static class DvdRenderer
     /// Clears to black, draws the explosion and the logo on top, then the four-edge
     /// border of the playfield layout frame.
     /// </summary>
-    public static void Draw(SKCanvas canvas, BounceEngine engine, ExplosionSim explosion, float canvasWidth, float canvasHeight)
+    public static void Draw(SKCanvas canvas, BounceEngine engine, ExplosionSim? explosion, float canvasWidth, float canvasHeight)
     {
         canvas.Clear(SKColors.Black);
 

@@ -213,26 +213,3 @@ public sealed class ExplosionSim
         return _particles[index];
     }
 }
-
-public struct ExplosionParticle
-{
-    public double X;
-
-    public double Y;
-
-    public double Vx;
-
-    public double Vy;
-
-    public double Life;
-
-    public double MaxLife;
-
-    public double Size;
-
-    public byte R;
-
-    public byte G;
-
-    public byte B;
-}
