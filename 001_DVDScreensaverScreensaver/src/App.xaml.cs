@@ -17,7 +17,7 @@ public partial class App : Application
 
         switch (request.Mode)
         {
-            case RunMode.Configure:
+            case RunMode.Settings:
                 new SettingsWindow().Show();
                 break;
 

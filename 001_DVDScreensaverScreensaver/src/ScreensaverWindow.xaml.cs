@@ -237,7 +237,7 @@ public partial class ScreensaverWindow : Window
                 SettingsHost.Visibility = Visibility.Collapsed;
                 e.Handled = true;
             }
-            else if (IsScreensaver || _mode == RunMode.Standalone)
+            else if (IsScreensaver || _mode == RunMode.Windowed)
             {
                 Close();
             }
