@@ -1,0 +1,16 @@
+using SkiaSharp.Views.Maui.Controls.Hosting;
+
+namespace DVD_Screensaver;
+
+public static class MauiProgram
+{
+    public static MauiApp CreateMauiApp()
+    {
+        var builder = MauiApp.CreateBuilder();
+        builder
+            .UseMauiApp<App>()
+            .UseSkiaSharp();
+
+        return builder.Build();
+    }
+}

@@ -1,0 +1,9 @@
+namespace DVD_Screensaver;
+
+public partial class UserGuidePage : ContentPage
+{
+    public UserGuidePage()
+    {
+        InitializeComponent();
+    }
+}
