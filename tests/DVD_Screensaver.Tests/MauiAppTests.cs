@@ -71,12 +71,12 @@ public sealed class MauiAppTests : IDisposable
     private static Button FindButton(IVisualTreeElement root, string text) =>
         DeviceHost.Descendants(root).OfType<Button>().First(b => b.Text == text);
 
-    /// <summary>Centre of the pixels drawn in a palette colour other than white.</summary>
+    /// <summary>Centre of the pixels drawn in a palette colour.</summary>
     private static (double X, double Y) LogoCentre(SKImage? frame)
     {
         Assert.NotNull(frame);
         using var bitmap = SKBitmap.FromImage(frame);
-        var palette = LogoPalette.Colors.Select(c => new SKColor(c.R, c.G, c.B)).Where(c => c != new SKColor(245, 245, 245)).ToHashSet();
+        var palette = LogoPalette.Colors.Select(c => new SKColor(c.R, c.G, c.B)).ToHashSet();
         var points = (from y in Enumerable.Range(0, bitmap.Height)
                       from x in Enumerable.Range(0, bitmap.Width)
                       where palette.Contains(bitmap.GetPixel(x, y))
