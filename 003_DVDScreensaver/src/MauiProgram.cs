@@ -9,7 +9,8 @@ public static class MauiProgram
         var builder = MauiApp.CreateBuilder();
         builder
             .UseMauiApp<App>()
-            .UseSkiaSharp();
+            .UseSkiaSharp()
+            .ConfigureFonts(fonts => fonts.AddFont("OpenSans-Semibold.ttf", "OpenSansSemibold"));
 
         return builder.Build();
     }
