@@ -182,8 +182,8 @@ public sealed class BounceEngine
 
         ScreenWidth = Math.Max(1, screenWidth);
         ScreenHeight = Math.Max(1, screenHeight);
-        LogoWidth = Math.Clamp(logoWidth, 8, ScreenWidth);
-        LogoHeight = Math.Clamp(logoHeight, 8, ScreenHeight);
+        LogoWidth = Math.Clamp(logoWidth, Math.Min(8, ScreenWidth), ScreenWidth);
+        LogoHeight = Math.Clamp(logoHeight, Math.Min(8, ScreenHeight), ScreenHeight);
 
         (int m, int n) = ChooseLattice(MaxX, MaxY);
         LatticeM = m;

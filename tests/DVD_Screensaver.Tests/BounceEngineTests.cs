@@ -69,6 +69,9 @@ public class BounceEngineTests
         Assert.Equal(before, engine.GridX / (double)engine.LatticeM, 1.0 / engine.LatticeM);
         Assert.Equal(engine.LatticeN, engine.GridY);
         Assert.True(engine.Vy < 0, "on the bottom wall the logo must head up");
+
+        engine.SetBounds(4, 0, 80, 34);
+        Assert.Equal((4.0, 1.0), (engine.LogoWidth, engine.LogoHeight));
     }
 
     [Fact]
