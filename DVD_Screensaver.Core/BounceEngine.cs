@@ -127,32 +127,32 @@ public sealed class BounceEngine
         int bestN = 1;
         double bestScore = double.PositiveInfinity;
 
-        for (int n = 8; n <= 32; n++)
+        for (int perimeter = 8; perimeter <= 32; perimeter++)
         {
-            // m and np = n-m are the horizontal and vertical divisions. When they are coprime, a
-            // diagonal walk takes m*np steps before a corner, instead of a shorter cycle that
-            // repeats early.
-            for (int m = 1; m < n; m++)
+            // m and n = perimeter - m are the horizontal and vertical divisions. When they are
+            // coprime, a diagonal walk takes m*n steps before a corner, instead of a shorter cycle
+            // that repeats early.
+            for (int m = 1; m < perimeter; m++)
             {
-                int np = n - m;
-                if (Gcd(m, np) != 1)
+                int n = perimeter - m;
+                if (Gcd(m, n) != 1)
                 {
                     continue;
                 }
 
                 double cellW = maxX / m;
-                double cellH = maxY / np;
+                double cellH = maxY / n;
                 // Relative difference of the cell sides. 0 means square cells, and square cells
                 // give a roughly 45 degree path on screen.
                 double aspectError = Math.Abs(cellW - cellH) / Math.Max(cellW, cellH);
-                double perimeterError = Math.Abs(n - TargetLatticePerimeter) / (double)TargetLatticePerimeter;
+                double perimeterError = Math.Abs(perimeter - TargetLatticePerimeter) / (double)TargetLatticePerimeter;
                 double score = aspectError + (0.15 * perimeterError);
 
                 if (score < bestScore)
                 {
                     bestScore = score;
                     bestM = m;
-                    bestN = np;
+                    bestN = n;
                 }
             }
         }

@@ -41,8 +41,8 @@ internal sealed class DvdSurface : FrameworkElement
         {
             // Bgra8888 premultiplied matches the bitmap's Bgra32 format, so Skia writes straight
             // into the WPF buffer using its stride.
-            using var stride = SKSurface.Create(new SKImageInfo(w, h, SKColorType.Bgra8888, SKAlphaType.Premul), wb.BackBuffer, wb.BackBufferStride);
-            DvdRenderer.Draw(stride.Canvas, Engine, Explosion, w, h);
+            using var surface = SKSurface.Create(new SKImageInfo(w, h, SKColorType.Bgra8888, SKAlphaType.Premul), wb.BackBuffer, wb.BackBufferStride);
+            DvdRenderer.Draw(surface.Canvas, Engine, Explosion, w, h);
             wb.AddDirtyRect(new Int32Rect(0, 0, w, h));
         }
         finally
