@@ -122,7 +122,7 @@ public partial class ScreensaverWindow : Window
         var style = NativeMethods.GetWindowLongPtr(hwnd, NativeMethods.GWL_STYLE);
         // Adds the child style plus one more style bit so the reparented window behaves as a child
         // of the host.
-        style = (IntPtr)(style.ToInt64() | (int)NativeMethods.WS_CHILD | 0x10000000L);
+        style = (IntPtr)(style.ToInt64() | NativeMethods.WS_CHILD | 0x10000000L);
         NativeMethods.SetWindowLongPtr(hwnd, NativeMethods.GWL_STYLE, style);
 
         if (NativeMethods.GetClientRect(_previewParent, out var rc))
@@ -219,13 +219,13 @@ public partial class ScreensaverWindow : Window
         e.Handled = true;
     }
 
-    private void SettingsButton_OnMouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+    private void SettingsButton_OnMouseEnter(object sender, MouseEventArgs e)
     {
         SettingsButton.Opacity = 1.0;
         ShowCursor();
     }
 
-    private void SettingsButton_OnMouseLeave(object sender, System.Windows.Input.MouseEventArgs e) =>
+    private void SettingsButton_OnMouseLeave(object sender, MouseEventArgs e) =>
         SettingsButton.Opacity = 0.55;
 
     private void OnKeyDown(object sender, KeyEventArgs e)

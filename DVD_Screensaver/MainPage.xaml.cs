@@ -1,6 +1,5 @@
 using DVD_Screensaver.Core;
 using DVD_Screensaver.Views;
-using Microsoft.Maui.Controls.Shapes;
 
 namespace DVD_Screensaver;
 
@@ -62,7 +61,7 @@ public partial class MainPage : ContentPage
         // Saves before navigating, so changes made in the overlay are kept.
         Persist();
         SettingsHost.IsVisible = false;
-        await Shell.Current.GoToAsync($"{nameof(UserGuidePage)}");
+        await Shell.Current.GoToAsync(nameof(UserGuidePage));
     }
 
     private void OnSpeedChanged(object sender, ValueChangedEventArgs e)
