@@ -1,4 +1,5 @@
 using System.Windows;
+using DVD_Screensaver.Core;
 
 namespace DVD_Screensaver.Screensaver;
 
@@ -21,8 +22,8 @@ public partial class SettingsPanel : System.Windows.Controls.UserControl
         set
         {
             _suppress = true;
-            // Clamped to 1..10, so the - and + buttons stop at the ends.
-            SpeedSlider.Value = Math.Clamp(value, 1, 10);
+            // Clamped to the engine's speed levels, so the - and + buttons stop at the ends.
+            SpeedSlider.Value = Math.Clamp(value, BounceEngine.MinSpeedLevel, BounceEngine.MaxSpeedLevel);
             SpeedValue.Text = SpeedLevel.ToString();
             _suppress = false;
         }
@@ -39,13 +40,13 @@ public partial class SettingsPanel : System.Windows.Controls.UserControl
         }
     }
 
-    public void LoadFrom(DVD_Screensaver.Core.DvdSettings settings)
+    public void LoadFrom(DvdSettings settings)
     {
         SpeedLevel = settings.SpeedLevel;
         CornerExplosion = settings.CornerExplosion;
     }
 
-    public void ApplyTo(DVD_Screensaver.Core.DvdSettings settings)
+    public void ApplyTo(DvdSettings settings)
     {
         settings.SpeedLevel = SpeedLevel;
         settings.CornerExplosion = CornerExplosion;
