@@ -1,6 +1,6 @@
 namespace DVD_Screensaver.Core;
 
-/// <summary>Shared sizing so Avalonia and Skia runs match.</summary>
+/// <summary>Shared sizing so the screen saver and the app match.</summary>
 public static class LogoLayout
 {
     /// <summary>Relative size vs the inner play field (0–1).</summary>
@@ -58,7 +58,7 @@ public static class LogoLayout
     }
 }
 
-/// <summary>Shared color cycling so Avalonia and Skia runs stay in sync.</summary>
+/// <summary>Shared color cycling so the screen saver and the app stay in sync.</summary>
 public static class LogoPalette
 {
     public static readonly RgbColor[] Colors =
